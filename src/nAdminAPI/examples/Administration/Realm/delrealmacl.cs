@@ -65,7 +65,7 @@ namespace com.lanritro.nirvana.nAdminAPI.apps
 					Console.WriteLine("Removed ACL entry for " + comp.Name);
 					Console.WriteLine("~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~");
 					dump();
-					return (traverse(comp));
+					traverse(comp);
 				}
 				else if (n is nContainer)
 				{
