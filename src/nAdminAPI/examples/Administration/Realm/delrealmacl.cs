@@ -69,8 +69,7 @@ namespace com.lanritro.nirvana.nAdminAPI.apps
 				}
 				else if (n is nContainer)
 				{
-					nContainer cont = (nContainer) n;
-					searchNode(cont.getNodes());
+					searchNode(((nContainer) n).getNodes());
 				}
 			}
 			return null;
