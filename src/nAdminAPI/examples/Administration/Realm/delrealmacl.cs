@@ -81,10 +81,10 @@ namespace com.lanritro.nirvana.nAdminAPI.apps
 			{
 				while (p_nodes.MoveNext())
 				{
-					System.Object node = p_nodes.Current;
-					if (node is nRealmNode)
+					System.Object n = p_nodes.Current;
+					if (n is nRealmNode)
 					{
-						nRealmNode comp = (nRealmNode) node;
+						nRealmNode comp = (nRealmNode) n;
 						try
 						{
 							nACL acl = comp.getACLs();
@@ -100,9 +100,9 @@ namespace com.lanritro.nirvana.nAdminAPI.apps
 						Console.WriteLine("~~~~~~~~~~~~~~~~~~~~~~~~~~~~~~");
 						dump();
 					}
-					else if (node is nContainer)
+					else if (n is nContainer)
 					{
-						searchNode(((nContainer) node).getNodes());
+						searchNode(((nContainer) n).getNodes());
 					}
 				}
 			}
